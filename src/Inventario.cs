@@ -121,9 +121,8 @@ public class Inventario : MonoBehaviour
                 i.quantidade += Recurso.quantidade;
                 i.slotInventarioUI.textQtd.text = i.quantidade.ToString();
 
-                // Removing from listaRecursos inside the foreach over it ends the enumeration
-                // safely only if no later iteration follows; a further MoveNext on the changed
-                // list throws.
+                // The loop ends once this stack is handled, so removing it from listaRecursos
+                // does not disturb the enumeration.
                 if (i.quantidade == 0)
                 {
                     Destroy(i.slotInventarioUI.gameObject);
@@ -140,6 +139,7 @@ public class Inventario : MonoBehaviour
                     slotSelecionadoEstrutura = null;
                 }
                 armazenarRecurso = true;
+                break;
             }
         }
         if (armazenarRecurso) UIMostraTarefas();
@@ -183,8 +183,8 @@ public class Inventario : MonoBehaviour
                 j.quantidade += Recurso.quantidade;
                 j.slotInventarioUI.textQtd.text = j.quantidade.ToString();
 
-                // A stack at zero loses its UI slot and list entry; removing during the foreach
-                // has the same enumeration limit as the player side.
+                // A stack at zero loses its UI slot and list entry; as on the player side, the
+                // loop ends once this stack is handled.
                 if (j.quantidade == 0)
                 {
                     Destroy(j.slotInventarioUI.gameObject);
@@ -194,6 +194,7 @@ public class Inventario : MonoBehaviour
                 Destroy(Recurso.slotInventarioUI.gameObject);
                 Destroy(Recurso.gameObject);
                 armazenarRecurso = true;
+                break;
             }
         }
         if (armazenarRecurso) UIMostraTarefas();
@@ -274,6 +275,9 @@ public class Inventario : MonoBehaviour
     }
     private void CarregarTodosUIRecursosEstrutura()
     {
+        // Slots left behind when the panel was hidden by walking away, or moved in while it was
+        // closed, go first, so each stack gets one slot.
+        ApagarTodosUIContentEstrutura();
         for (int i = 0; i < estrutura.listaRecursos.Count; i++)
         {
             // Each slot's Recurso is relinked to the new UI, since the previous slots were

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Tarefa : MonoBehaviour
+{
+    public bool concluido;
+}
