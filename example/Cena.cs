@@ -74,9 +74,9 @@ public class Cena
         Item item = cena.item = bancada.AddComponent<DescarregarCarga>().item = Novo<Item>("Cadeira", bancada.transform);
         item.itemName = "Cadeira";
         item.isBroken = true;
-        item.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-        item.GetComponent<MeshRenderer>().sharedMaterial.SetColor("_BaseColor", Color.white);
-        item.GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_Smoothness", 0.2f);
+        Material material = item.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        material.SetColor("_BaseColor", Color.white);
+        material.SetFloat("_Smoothness", 0.2f);
         item.tarefas = item.gameObject.AddComponent<Tarefas>();
         item.tarefas.tarefaReparo = item.gameObject.AddComponent<Reparo>();
         item.tarefas.tarefaPolimento = item.gameObject.AddComponent<Tarefa>();

@@ -14,7 +14,7 @@ namespace UnityEngine
         public virtual string name { get; set; }
 
         /// <summary>Takes effect at the end of the frame, or of the frame in which t seconds have passed.</summary>
-        public static void Destroy(Object obj, float t = 0) => Loop.destroys.Add((obj, Time.time + t));
+        public static void Destroy(GameObject obj, float t = 0) => Loop.destroys.Add((obj, Time.time + t));
 
         /// <summary>
         /// Copies original's whole object with its children and components, points each reference that
@@ -135,7 +135,7 @@ namespace UnityEngine
     /// <summary>The part of Unity's player loop that the host drives: an empty scene, then frames.</summary>
     public static class Loop
     {
-        internal static List<(Object obj, float time)> destroys = new List<(Object, float)>();
+        internal static List<(GameObject obj, float time)> destroys = new List<(GameObject, float)>();
         internal static Dictionary<IEnumerator, float> routines = new Dictionary<IEnumerator, float>();
         static HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 
@@ -170,8 +170,8 @@ namespace UnityEngine
             foreach (var d in destroys.Where(d => d.time <= Time.time).ToList())
             {
                 destroys.Remove(d);
-                if (d.obj is GameObject g) { g.transform.SetParent(null); Remove(g); }
-                else if (d.obj is Component c) c.gameObject.components.Remove(c);
+                d.obj.transform.SetParent(null);
+                Remove(d.obj);
             }
         }
 
