@@ -268,8 +268,9 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 center, float radius) => Colliders.Where(box =>
         {
+            Vector3 min = box.min, max = box.max;
             float distance = 0;
-            for (int i = 0; i < 3; i++) distance += MathF.Pow(Math.Clamp(center[i], box.min[i], box.max[i]) - center[i], 2);
+            for (int i = 0; i < 3; i++) distance += MathF.Pow(Math.Clamp(center[i], min[i], max[i]) - center[i], 2);
             return distance <= radius * radius;
         }).ToArray<Collider>();
     }
