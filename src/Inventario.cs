@@ -402,8 +402,8 @@ public class Inventario : MonoBehaviour
                             if (recursosNecessariosUIsTarefaReparo.Count > 0)
                             {
                                 InstanciaTextUITarefa("Reparo", item.tarefas.tarefaReparo.reparado, false, true);
-                                // Counts required types that exist in the structure in any amount;
-                                // quantities are not compared here.
+                                // Counts required types that the structure holds in at least the
+                                // needed amount.
                                 int qtdReparos = 0;
                                 for (int i2 = 0; i2 < recursosNecessariosUIsTarefaReparo.Count; i2++)
                                 {
@@ -415,15 +415,15 @@ public class Inventario : MonoBehaviour
                                         if (estrutura.listaRecursos[i].tipoRecurso == recursosNecessariosUIsTarefaReparo[i2].tipoRecurso)
                                         {
                                             recurso = estrutura.listaRecursos[i].quantidade;
-                                            qtdReparos += 1;
-                                            recursoOK = true;
+                                            recursoOK = recurso >= recursosNecessariosUIsTarefaReparo[i2].quantidade;
+                                            if (recursoOK) qtdReparos += 1;
                                             break;
                                         }
                                     }
                                     // Set on every pass, so only the last requirement's pass
                                     // decides the final flag: true once every required type was
-                                    // found. Example: needs A and B, structure has only A, so 1 of
-                                    // 2 found and the flag ends false.
+                                    // found in its needed amount. Example: needs A and B, structure
+                                    // has enough A only, so 1 of 2 met and the flag ends false.
                                     if (qtdReparos == recursosNecessariosUIsTarefaReparo.Count) reparar = true;
                                     item.tarefas.tarefaReparo.GetComponent<Reparo>().pronto_p_reparar = reparar;
                                     InstanciaTextUITarefa($"  {recursosNecessariosUIsTarefaReparo[i2].tipoRecurso}: {recurso}/{recursosNecessariosUIsTarefaReparo[i2].quantidade}", recursoOK, true, false);

@@ -9,6 +9,7 @@ public class MaquinaPintar : MonoBehaviour
     public Transform slotPrato;
 
     private float timer;
+    private bool finalizando;
     private Animator animator;
     /// <summary>
     /// Assumes a fixed hierarchy: the Estrutura sits two parents up and the plate is at child
@@ -28,8 +29,8 @@ public class MaquinaPintar : MonoBehaviour
         {
             timer += Time.deltaTime;
             slotPrato.localEulerAngles += new Vector3(0, 0, 1);
-            // Stays true until the coroutine clears isPainted 0.5 s later, so this block and a new
-            // coroutine run every frame in that window.
+            // Stays true until the coroutine clears isPainted 0.5 s later, so this block runs every
+            // frame in that window; only its first frame starts the coroutine.
             if (timer >= tempoPintura)
             {
                 slotPrato.localEulerAngles = Vector3.Lerp(slotPrato.localEulerAngles, new Vector3(0, 0, 0), 0.1f);
@@ -37,7 +38,7 @@ public class MaquinaPintar : MonoBehaviour
                 estrutura.GetComponent<DescarregarCarga>().item.tarefas.tarefaPintura.concluido = true;
                 Inventario.inventario.UIMostraTarefas();
 
-                StartCoroutine(timeFinalizar());
+                if (!finalizando) { finalizando = true; StartCoroutine(timeFinalizar()); }
             }
         }
         Animacao();
@@ -53,18 +54,19 @@ public class MaquinaPintar : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         timer = 0;
         isPainted = false;
+        finalizando = false;
     }
 
 
     private void PintarObjeto()
     {
-        // sharedMaterial changes the asset shared by every renderer using it, not only this item.
-        estrutura.GetComponent<DescarregarCarga>().item.GetComponent<MeshRenderer>().sharedMaterial.SetColor("_BaseColor", new Color(0.2135991f, 0.547955f, 0.6037736f, 1));
+        // material is this renderer's own copy, so other items using the same asset are untouched.
+        estrutura.GetComponent<DescarregarCarga>().item.GetComponent<MeshRenderer>().material.SetColor("_BaseColor", new Color(0.2135991f, 0.547955f, 0.6037736f, 1));
         estrutura.GetComponent<DescarregarCarga>().item.isPainted = true;
     }
     private void AlterarTextura()
     {
-        estrutura.GetComponent<DescarregarCarga>().item.GetComponent<MeshRenderer>().sharedMaterial.SetTexture("_BaseMap", GameController.gameController.spriteTeste.texture);
+        estrutura.GetComponent<DescarregarCarga>().item.GetComponent<MeshRenderer>().material.SetTexture("_BaseMap", GameController.gameController.spriteTeste.texture);
         estrutura.GetComponent<DescarregarCarga>().item.isPainted = true;
     }
 }

@@ -22,9 +22,8 @@ public class MaquinaPolir : MonoBehaviour
     {
         if (ligar)
         {
-            // Adds the current x and z angles to themselves each frame, along with speedRotate
-            // degrees of y per frame, so spin speed depends on frame rate.
-            boinaGiratoria.localEulerAngles += new Vector3(boinaGiratoria.localEulerAngles.x, speedRotate, boinaGiratoria.localEulerAngles.z);
+            // Adds speedRotate degrees of y per frame, so spin speed depends on frame rate.
+            boinaGiratoria.localEulerAngles += new Vector3(0, speedRotate, 0);
 
             timer += Time.deltaTime;
 
@@ -42,8 +41,8 @@ public class MaquinaPolir : MonoBehaviour
 
     private void PolirObjeto()
     {
-        // Writes to the shared material, so all items using it turn smoother.
-        estrutura.GetComponent<DescarregarCarga>().item.GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_Smoothness", 0.8f);
+        // material is this renderer's own copy, so other items using the same asset are untouched.
+        estrutura.GetComponent<DescarregarCarga>().item.GetComponent<MeshRenderer>().material.SetFloat("_Smoothness", 0.8f);
         estrutura.GetComponent<DescarregarCarga>().item.isPolished = true;
         estrutura.GetComponent<DescarregarCarga>().item.tarefas.tarefaPolimento.concluido = true;
         Inventario.inventario.UIMostraTarefas();

@@ -297,11 +297,17 @@ namespace UnityEngine
     public class MeshRenderer : Component
     {
         public Material sharedMaterial;
+        Material own;
+
+        /// <summary>This renderer's own copy of sharedMaterial, made on first use and then put in its place.</summary>
+        public Material material => own != null && own == sharedMaterial ? own : own = sharedMaterial = new Material(sharedMaterial);
     }
 
     public class Material : Object
     {
         Dictionary<string, object> properties = new Dictionary<string, object>();
+        public Material() { }
+        public Material(Material source) => properties = new Dictionary<string, object>(source.properties);
         public void SetColor(string name, Color value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
         public void SetTexture(string name, Texture2D value) => properties[name] = value;

@@ -61,6 +61,14 @@ public class JobsTests
 
     Material Material => cena.item.GetComponent<MeshRenderer>().sharedMaterial;
 
+    /// <summary>Another object's renderer on the item's material asset.</summary>
+    MeshRenderer SharingTheMaterial()
+    {
+        MeshRenderer other = new GameObject("Mesa").AddComponent<MeshRenderer>();
+        other.sharedMaterial = Material;
+        return other;
+    }
+
     [Fact]
     public void IOpensAndClosesThePlayerInventory()
     {
@@ -144,12 +152,17 @@ public class JobsTests
     public void TheTaskListShowsMaterialsAndTaskStates()
     {
         Reparo reparo = cena.item.tarefas.tarefaReparo;
+        Collect(5, 0);
+        Collect(5, -3);
         Collect(-5, 0);
         OpenWorkstation();
-        Assert.Equal(new[] { (" Reparo", Color.white), ("   Madeira: 1/4", Color.green), ("   Ferro: 0/2", Color.red), (" Polimento", Color.red), (" Pintura", Color.red) }, Lines());
+        Assert.Equal(new[] { (" Reparo", Color.white), ("   Madeira: 1/4", Color.red), ("   Ferro: 0/2", Color.red), (" Polimento", Color.red), (" Pintura", Color.red) }, Lines());
+        Move(false, 1);
+        Assert.Equal(("   Ferro: 2/2", Color.green), Lines()[2]);
+        // Every type is there, but Madeira falls short of the need.
         Assert.False(reparo.pronto_p_reparar);
         Move(false, 0);
-        Assert.Equal(("   Ferro: 2/2", Color.green), Lines()[2]);
+        Assert.Equal(("   Madeira: 6/4", Color.green), Lines()[1]);
         Assert.True(reparo.pronto_p_reparar);
 
         reparo.reparado = true;
@@ -211,12 +224,14 @@ public class JobsTests
     public void ThePaintMachinePaintsTheItem()
     {
         Animator animator = cena.maquinaPintar.GetComponent<Animator>();
+        MeshRenderer other = SharingTheMaterial();
         OpenWorkstation();
         cena.maquinaPintar.isPainted = true;
         Loop.Frame(Cena.Passo);
         Assert.True(animator.GetBool("to paint"));
         Cena.Esperar(2.1f);
         Assert.Equal(new Color(0.2135991f, 0.547955f, 0.6037736f, 1), Material.GetColor("_BaseColor"));
+        Assert.Equal(Color.white, other.sharedMaterial.GetColor("_BaseColor"));
         Assert.True(cena.item.isPainted);
         Assert.True(cena.item.tarefas.tarefaPintura.concluido);
         Assert.Equal((" Pintura", Color.green), Lines().Last());
@@ -228,11 +243,16 @@ public class JobsTests
     public void ThePolishMachinePolishesTheItem()
     {
         Animator animator = cena.maquinaPolir.GetComponent<Animator>();
+        MeshRenderer other = SharingTheMaterial();
+        Transform pad = cena.maquinaPolir.boinaGiratoria;
+        pad.localEulerAngles = new Vector3(90, 0, 0);
         cena.maquinaPolir.ligar = true;
         Loop.Frame(Cena.Passo);
         Assert.True(animator.GetBool("to polish"));
         Cena.Esperar(2.1f);
         Assert.Equal(0.8f, Material.GetFloat("_Smoothness"));
+        Assert.Equal(0.2f, other.sharedMaterial.GetFloat("_Smoothness"));
+        Assert.Equal((90f, 0f), (pad.localEulerAngles.x, pad.localEulerAngles.z));
         Assert.True(cena.item.isPolished);
         Assert.True(cena.item.tarefas.tarefaPolimento.concluido);
         Assert.False(animator.GetBool("to polish"));
