@@ -297,15 +297,15 @@ namespace UnityEngine
     public class MeshRenderer : Component
     {
         public Material sharedMaterial;
-        Material own;
 
         /// <summary>This renderer's own copy of sharedMaterial, made on first use and then put in its place.</summary>
-        public Material material => own != null && own == sharedMaterial ? own : own = sharedMaterial = new Material(sharedMaterial);
+        public Material material => sharedMaterial.owner == this ? sharedMaterial : sharedMaterial = new Material(sharedMaterial) { owner = this };
     }
 
     public class Material : Object
     {
         Dictionary<string, object> properties = new Dictionary<string, object>();
+        internal MeshRenderer owner;
         public Material() { }
         public Material(Material source) => properties = new Dictionary<string, object>(source.properties);
         public void SetColor(string name, Color value) => properties[name] = value;
