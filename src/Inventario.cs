@@ -463,17 +463,17 @@ public class Inventario : MonoBehaviour
         if (isSubItem == true) textUI.fontSize = 20;
         if (qtdOK)
         {
-            textUI.color = new Color(0, 1, 0, 1);
+            textUI.color = Color.green;
         }
         else
         {
             if (semCor)
             {
-                textUI.color = new Color(1, 1, 1, 1);
+                textUI.color = Color.white;
             }
             else
             {
-                textUI.color = new Color(1, 0, 0, 1);
+                textUI.color = Color.red;
             }
         }
     }
@@ -487,11 +487,11 @@ public class Inventario : MonoBehaviour
 
         if (recursoExistente >= recursoNecessario)
         {
-            textUI.color = new Color(0, 1, 0, 1);
+            textUI.color = Color.green;
         }
         else
         {
-            textUI.color = new Color(1, 0, 0, 1);
+            textUI.color = Color.red;
         }
     }
     public void DestroiTodosTextRecursosNecessarios()

@@ -33,7 +33,7 @@ public class MaquinaPintar : MonoBehaviour
             // frame in that window; only its first frame starts the coroutine.
             if (timer >= tempoPintura)
             {
-                slotPrato.localEulerAngles = Vector3.Lerp(slotPrato.localEulerAngles, new Vector3(0, 0, 0), 0.1f);
+                slotPrato.localEulerAngles = Vector3.Lerp(slotPrato.localEulerAngles, Vector3.zero, 0.1f);
                 PintarObjeto();
                 estrutura.GetComponent<DescarregarCarga>().item.tarefas.tarefaPintura.concluido = true;
                 Inventario.inventario.UIMostraTarefas();
