@@ -202,15 +202,13 @@ public class Inventario : MonoBehaviour
         {
             // No stack of this type yet: the existing slot UI is moved, not rebuilt, and flagged
             // as a structure slot so clicks route back to this side.
-            Recurso button = Recurso;
             SlotInventarioUI slot = Recurso.slotInventarioUI;
             slot.transform.SetParent(contentEstrutura);
-            button.slotInventarioUI = slot;
-            button.transform.SetParent(estrutura.transfInventario);
-            slot.recurso = button;
+            Recurso.transform.SetParent(estrutura.transfInventario);
+            slot.recurso = Recurso;
             slot.btnUIEstrutura = true;
             listaRecursos.Remove(Recurso);
-            estrutura.listaRecursos.Add(button);
+            estrutura.listaRecursos.Add(Recurso);
             UIMostraTarefas();
         }
     }
