@@ -350,7 +350,7 @@ public class Inventario : MonoBehaviour
 
                 if (item.isBroken && item.recursosNecessarios != null)
                 {
-                    RecursosNecessariosUI recursosNecessariosUI = item.recursosNecessarios.GetComponent<RecursosNecessariosUI>();
+                    RecursosNecessariosUI recursosNecessariosUI = item.recursosNecessarios;
                     int recurso = default;
 
                     // If several stacks share the type, the last one found wins; none found leaves
@@ -387,9 +387,9 @@ public class Inventario : MonoBehaviour
                 Item item = estrutura.GetComponent<DescarregarCarga>().item;
                 if (item.tarefas != null)
                 {
-                    if (item.tarefas.tarefaReparo != null && item.tarefas.tarefaReparo.GetComponent<Reparo>().listaRecursosNecessarios != null)
+                    if (item.tarefas.tarefaReparo != null && item.tarefas.tarefaReparo.listaRecursosNecessarios != null)
                     {
-                        List<RecursosNecessariosUI> recursosNecessariosUIsTarefaReparo = item.tarefas.tarefaReparo.GetComponent<Reparo>().listaRecursosNecessarios;
+                        List<RecursosNecessariosUI> recursosNecessariosUIsTarefaReparo = item.tarefas.tarefaReparo.listaRecursosNecessarios;
                         if (item.tarefas.tarefaReparo.reparado)
                         {
                             InstanciaTextUITarefa("Consertado", item.tarefas.tarefaReparo.reparado, false, false);
@@ -423,7 +423,7 @@ public class Inventario : MonoBehaviour
                                     // found in its needed amount. Example: needs A and B, structure
                                     // has enough A only, so 1 of 2 met and the flag ends false.
                                     if (qtdReparos == recursosNecessariosUIsTarefaReparo.Count) reparar = true;
-                                    item.tarefas.tarefaReparo.GetComponent<Reparo>().pronto_p_reparar = reparar;
+                                    item.tarefas.tarefaReparo.pronto_p_reparar = reparar;
                                     InstanciaTextUITarefa($"  {recursosNecessariosUIsTarefaReparo[i2].tipoRecurso}: {recurso}/{recursosNecessariosUIsTarefaReparo[i2].quantidade}", recursoOK, true, false);
                                 }
                             }
@@ -431,7 +431,7 @@ public class Inventario : MonoBehaviour
                             {
                                 // A repair with no material list is always ready.
                                 InstanciaTextUITarefa("Reparo", false, false, true);
-                                item.tarefas.tarefaReparo.GetComponent<Reparo>().pronto_p_reparar = true;
+                                item.tarefas.tarefaReparo.pronto_p_reparar = true;
                             }
                         }
                     }

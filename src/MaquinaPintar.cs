@@ -19,7 +19,7 @@ public class MaquinaPintar : MonoBehaviour
     {
         animator = GetComponent<Animator>();
         estrutura = transform.parent.parent.GetComponent<Estrutura>();
-        slotPrato = transform.GetChild(4).GetChild(0).GetChild(0).transform;
+        slotPrato = transform.GetChild(4).GetChild(0).GetChild(0);
         estrutura.GetComponent<DescarregarCarga>().itemPrefab3D = slotPrato;
     }
 
