@@ -458,7 +458,7 @@ public class Inventario : MonoBehaviour
     {
         TextMeshProUGUI textUI = Instantiate(textRecursosNecessarios, contentRecursosNecessarios);
         textUI.text = $" {tarefa}";
-        if (isSubItem == true) textUI.fontSize = 20;
+        if (isSubItem) textUI.fontSize = 20;
         if (qtdOK)
         {
             textUI.color = Color.green;
@@ -527,7 +527,7 @@ public class Inventario : MonoBehaviour
         // The timer stops near 10 to keep it bounded; any value of 1 or more keeps the bar hidden.
         if (timerUpdatingBarraProgresso <= 10)
         {
-            timerUpdatingBarraProgresso += 1 * Time.deltaTime;
+            timerUpdatingBarraProgresso += Time.deltaTime;
         }
 
         if (timerUpdatingBarraProgresso >= 1)
