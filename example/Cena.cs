@@ -150,7 +150,7 @@ public class Cena
         return requisito;
     }
 
-    static Recurso NovoRecurso(TipoRecurso tipo, int quantidade, Transform parent)
+    public static Recurso NovoRecurso(TipoRecurso tipo, int quantidade, Transform parent)
     {
         Recurso recurso = Novo<Recurso>(tipo.ToString(), parent);
         recurso.tipoRecurso = tipo;

@@ -277,24 +277,15 @@ public class JobsTests
     public void ANegativeQuantityThatEmptiesAStackRemovesItOnEitherSide()
     {
         Collect(5, 0);
-        inventario.AdicionarItemInventario(Madeira(-2), false);
+        inventario.AdicionarItemInventario(Cena.NovoRecurso(TipoRecurso.Madeira, -2, null), false);
         Loop.Frame(Cena.Passo);
         Assert.Empty(Slots(inventario.contentTransform));
 
-        inventario.AdicionarItemInventario(Madeira(-1), false);
+        inventario.AdicionarItemInventario(Cena.NovoRecurso(TipoRecurso.Madeira, -1, null), false);
         OpenWorkstation();
         Move(false, 0);
         Assert.Empty(Slots(inventario.contentEstrutura));
         Assert.Empty(cena.estrutura.listaRecursos);
         Assert.Equal(("   Madeira: 0/4", Color.red), Lines()[1]);
-    }
-
-    static Recurso Madeira(int quantidade)
-    {
-        Recurso recurso = new GameObject("Madeira").AddComponent<Recurso>();
-        recurso.tipoRecurso = TipoRecurso.Madeira;
-        recurso.quantidade = quantidade;
-        recurso.sprite = new Sprite { name = "Madeira" };
-        return recurso;
     }
 }
